@@ -10,6 +10,7 @@ namespace sendJson
     class Program
     {
         static TextReader input = Console.In;
+        static string url = Environment.GetEnvironmentVariable("SENDJSON_URL") ?? "http://192.168.1.107:9000/api/cars";
 
         static void Main(string[] args) {
             string strJson = string.Empty;
@@ -36,7 +37,7 @@ namespace sendJson
 
                 var content = new FormUrlEncodedContent(values);
 
-                var response = await client.PostAsync("http://192.168.1.107:9000/api/cars", content);
+                var response = await client.PostAsync(url, content);
 
                 var responseString = await response.Content.ReadAsStringAsync();
             }
@@ -44,7 +45,7 @@ namespace sendJson
 
         public static bool jsonRequest(String[] args, string strJson)
         {
-            var httpWebRequest = (HttpWebRequest)WebRequest.Create("http://192.168.1.107:9000/api/cars");
+            var httpWebRequest = (HttpWebRequest)WebRequest.Create(url);
             httpWebRequest.ContentType = "application/json";
             httpWebRequest.Method = "POST";
             try
