@@ -1,0 +1,50 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net.Sockets;
+using Xunit;
+
+namespace sendJson.Tests
+{
+    public class ProgramTests
+    {
+        static readonly CarsApi.Server api;
+
+        static ProgramTests() {
+            var socket = new TcpListener(System.Net.IPAddress.Loopback, 0);
+            socket.Start();
+            var port = ((System.Net.IPEndPoint)socket.LocalEndpoint).Port;
+            socket.Stop();
+            api = new CarsApi.Server($"http://127.0.0.1:{port}/");
+            Environment.SetEnvironmentVariable("SENDJSON_URL", $"http://127.0.0.1:{port}/api/cars");
+        }
+
+        static void Run(string path, string stdin) {
+            var start = new ProcessStartInfo("dotnet", new[] { typeof(Program).Assembly.Location, path }) { RedirectStandardInput = true };
+            using var process = Process.Start(start);
+            process.StandardInput.Write(stdin);
+            process.StandardInput.Close();
+            process.WaitForExit();
+        }
+
+        [Fact]
+        public void SendsFileWithLineBreaksDropped() {
+            var path = Path.GetTempFileName();
+            File.WriteAllText(path, "{\n\"make\": \"Volvo\",\n\"year\": 1999\n}\n");
+            Run(path, "");
+            Assert.Contains("{\"make\": \"Volvo\",\"year\": 1999}", api.Cars);
+        }
+
+        [Fact]
+        public void SendsStandardInputWhenPathIsNoFile() {
+            Run("no-such-file.json", "{\"make\": \"Saab\"}");
+            Assert.Contains("{\"make\": \"Saab\"}", api.Cars);
+        }
+
+        [Fact]
+        public void JsonRequestTellsWhetherTheApiTookIt() {
+            Assert.True(Program.jsonRequest(new string[0], "{\"make\": \"Fiat\"}"));
+            Assert.False(Program.jsonRequest(new string[0], ""));
+        }
+    }
+}
