@@ -15,8 +15,9 @@ namespace sendJson.Tests
             socket.Start();
             var port = ((System.Net.IPEndPoint)socket.LocalEndpoint).Port;
             socket.Stop();
-            api = new CarsApi.Server($"http://127.0.0.1:{port}/");
-            Environment.SetEnvironmentVariable("SENDJSON_URL", $"http://127.0.0.1:{port}/api/cars");
+            var prefix = $"http://127.0.0.1:{port}/";
+            api = new CarsApi.Server(prefix);
+            Environment.SetEnvironmentVariable("SENDJSON_URL", prefix + "api/cars");
         }
 
         static void Run(string path, string stdin) {
