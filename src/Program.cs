@@ -27,7 +27,7 @@ namespace sendJson
             while ((currentLine = input.ReadLine()) != null) {
                 strJson += currentLine;
             }
-            jsonRequest(args, strJson);
+            Environment.ExitCode = jsonRequest(args, strJson) ? 0 : 1;
         }
 
         static async void MainAsync(string[] args, string strJson) {
@@ -60,7 +60,7 @@ namespace sendJson
                 // GetResponse throws a WebException for non-success status codes, so those land in
                 // the catch and return false; it does not return null, so the false branch below
                 // is not reached in practice.
-                var httpResponse = (HttpWebResponse)httpWebRequest.GetResponse();
+                using var httpResponse = (HttpWebResponse)httpWebRequest.GetResponse();
 
                 if (httpResponse != null)
                 {
@@ -68,8 +68,9 @@ namespace sendJson
                 }
                 return false;
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                Console.Error.WriteLine(e.Message);
                 return false;
             }
 

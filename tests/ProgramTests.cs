@@ -20,19 +20,20 @@ namespace sendJson.Tests
             Environment.SetEnvironmentVariable("SENDJSON_URL", prefix + "api/cars");
         }
 
-        static void Run(string path, string stdin) {
+        static int Run(string path, string stdin) {
             var start = new ProcessStartInfo("dotnet", new[] { typeof(Program).Assembly.Location, path }) { RedirectStandardInput = true };
             using var process = Process.Start(start);
             process.StandardInput.Write(stdin);
             process.StandardInput.Close();
             process.WaitForExit();
+            return process.ExitCode;
         }
 
         [Fact]
         public void SendsFileWithLineBreaksDropped() {
             var path = Path.GetTempFileName();
             File.WriteAllText(path, "{\n\"make\": \"Volvo\",\n\"year\": 1999\n}\n");
-            Run(path, "");
+            Assert.Equal(0, Run(path, ""));
             Assert.Contains("{\"make\": \"Volvo\",\"year\": 1999}", api.Cars);
         }
 
@@ -40,6 +41,7 @@ namespace sendJson.Tests
         public void SendsStandardInputWhenPathIsNoFile() {
             Run("no-such-file.json", "{\"make\": \"Saab\"}");
             Assert.Contains("{\"make\": \"Saab\"}", api.Cars);
+            Assert.Equal(1, Run("no-such-file.json", ""));
         }
 
         [Fact]
